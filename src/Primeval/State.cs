@@ -1,0 +1,10 @@
+namespace Primeval
+{
+    enum State
+    {
+        BREED,
+        SPAWN,
+        BATTLE,
+        WAIT
+    };
+}
