@@ -80,9 +80,9 @@ namespace Primeval
             // Create a new SpriteBatch, which can be used to draw textures.
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
-            audioengine = new AudioEngine(AppDomain.CurrentDomain.BaseDirectory + content.RootDirectory + "/Win/xact.xgs");
-            wavebank = new WaveBank(audioengine, AppDomain.CurrentDomain.BaseDirectory + content.RootDirectory + "/Win/Wave Bank.xwb");
-            soundbank=new SoundBank(audioengine, AppDomain.CurrentDomain.BaseDirectory + content.RootDirectory + "/Win/Sound Bank.xsb");
+            audioengine = new AudioEngine(content.RootDirectory + "/Win/xact.xgs");
+            wavebank = new WaveBank(audioengine, content.RootDirectory + "/Win/Wave Bank.xwb");
+            soundbank=new SoundBank(audioengine, content.RootDirectory + "/Win/Sound Bank.xsb");
 
             readoutFont = content.Load<SpriteFont>("readout");
             exportsFont = content.Load<SpriteFont>("exportsfont");
