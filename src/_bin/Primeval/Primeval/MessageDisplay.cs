@@ -35,6 +35,7 @@ namespace Primeval
             currentLineWaitTime -= gameTime.ElapsedGameTime;
             if (currentCharTime <= TimeSpan.Zero && currentLineWaitTime <= TimeSpan.Zero && messages.Count > 0)
             {
+                currentCharTime = charTime;
                 if (advanceLine)
                 {
                     currentChar = 0;
