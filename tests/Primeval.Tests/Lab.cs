@@ -16,6 +16,8 @@ namespace Primeval.Tests
     static class Lab
     {
         public static readonly Game1 Game;
+        public static readonly MenuState StartState;
+        public static readonly int StartMode;
         static readonly MethodInfo update = typeof(Game).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
         static readonly List<Keys> keys;
         static TimeSpan total;
@@ -25,6 +27,8 @@ namespace Primeval.Tests
             Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("primeval").FullName);
             Game = new Game1();
             Game.RunOneFrame();
+            StartState = Game1.currentState;
+            StartMode = MenuMode;
             keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
@@ -38,8 +42,19 @@ namespace Primeval.Tests
         {
             keys.Add(key);
             Tick();
+            Tick();
             keys.Remove(key);
             Tick();
+        }
+
+        // Moves any of the menus' selectors to the option and picks it, as Up, Down and Enter do.
+        public static void Choose(int option)
+        {
+            for (int n = 0; n < 8; n++)
+                Press(Keys.Up);
+            for (int n = 0; n < option; n++)
+                Press(Keys.Down);
+            Press(Keys.Enter);
         }
 
         public static void RunUntil(Func<bool> condition, double seconds = 30)
@@ -51,10 +66,43 @@ namespace Primeval.Tests
             }
         }
 
+        // Runs the round until it is in the state and has done what the state does on entry.
+        public static void RunUntil(State state)
+        {
+            RunUntil(() => GameState.CurrentState == state && !GameState.newState);
+        }
+
+        public static void OpenMainMenu()
+        {
+            Game1.currentState = MenuState.MAINMENU;
+            Tick();
+        }
+
         public static void NewGame()
         {
             Game1.Reset();
             Game1.currentState = MenuState.GAME;
+        }
+
+        // A product built from the atoms and the five mandatory atoms, as a genome read from a file builds one.
+        public static Bot Product(params Atom[] atoms)
+        {
+            Genome genome = new Genome();
+            foreach (Atom atom in atoms)
+                genome.AddAtom(atom);
+            for (AtomType type = AtomType.COLOR; type <= AtomType.AMP; type++)
+                genome.AddMandatoryAtom(new Atom().Spawn(type));
+            return new Bot().Spawn(genome);
+        }
+
+        // Runs the projectiles alone, a frame at a time, as Game1.Update does in a round.
+        public static void Fly(Func<bool> condition)
+        {
+            for (int frame = 0; !condition(); frame++)
+            {
+                Assert.True(frame < 600, "timed out");
+                Projectile.UpdateAll(new GameTime(total, TimeSpan.FromSeconds(1 / 60.0)));
+            }
         }
 
         public static T Private<T>(Type type, string name)
@@ -62,12 +110,14 @@ namespace Primeval.Tests
             return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
+        public static int MenuMode { get { return Private<int>(typeof(MainMenu), "cmode"); } }
+
         public static List<string> Console { get { return Private<List<string>>(typeof(MessageDisplay), "messages"); } }
 
-        public static string[] Exports()
+        public static void ClearExports()
         {
-            Directory.CreateDirectory("Exports");
-            return Directory.GetFiles("Exports");
+            foreach (string file in Directory.GetFiles("Exports"))
+                File.Delete(file);
         }
     }
 }
