@@ -99,11 +99,7 @@ namespace Primeval.Tests
         public void A_product_is_built_from_its_genome_and_orbits_and_fires_only_in_battle()
         {
             Lab.NewGame();
-            Genome genome = new Genome();
-            for (AtomType type = AtomType.SPEED; type <= AtomType.ROCKET; type++)
-                genome.AddAtom(new Atom().Spawn(type));
-            for (AtomType type = AtomType.COLOR; type <= AtomType.AMP; type++)
-                genome.AddMandatoryAtom(new Atom().Spawn(type));
+            Genome genome = Lab.Genome(Enumerable.Range((int)AtomType.SPEED, (int)AtomType.ROCKET + 1).Select(type => new Atom().Spawn((AtomType)type)).ToArray());
             genome.atoms[(int)AtomType.SMALLNESS].values["value"] = 49;
             genome.mandatoryAtoms[0].values["r"] = 100;
             genome.mandatoryAtoms[0].values["g"] = 0;

@@ -84,15 +84,20 @@ namespace Primeval.Tests
             Game1.currentState = MenuState.GAME;
         }
 
-        // A product built from the atoms and the five mandatory atoms, as a genome read from a file builds one.
-        public static Bot Product(params Atom[] atoms)
+        // A genome of the atoms and the five mandatory atoms, as a product file holds one.
+        public static Genome Genome(params Atom[] atoms)
         {
             Genome genome = new Genome();
             foreach (Atom atom in atoms)
                 genome.AddAtom(atom);
             for (AtomType type = AtomType.COLOR; type <= AtomType.AMP; type++)
                 genome.AddMandatoryAtom(new Atom().Spawn(type));
-            return new Bot().Spawn(genome);
+            return genome;
+        }
+
+        public static Bot Product(params Atom[] atoms)
+        {
+            return new Bot().Spawn(Genome(atoms));
         }
 
         // Runs the projectiles alone, a frame at a time, as Game1.Update does in a round.
