@@ -34,7 +34,7 @@ namespace Primeval
             get { return (int)Math.Ceiling(clipRating / 11.0f); }
         }
         public TimeSpan ReloadTime {
-            get { return TimeSpan.FromSeconds(5.0f / (float)Math.Log(fspeedRating, 8)); }
+            get { return TimeSpan.FromSeconds(5.0f / (float)Math.Log(reloadRating, 8)); }
         }
 
         public float Radius {

@@ -19,7 +19,7 @@ namespace Primeval
             get { return 300 * (float)Math.Log(maxspeedRating, 8); }
         }
         public float RocketAccel {
-            get { return 600 * (float)Math.Log(maxspeedRating, 8); }
+            get { return 600 * (float)Math.Log(accelerationRating, 8); }
         }
         public float RocketDamage {
             get { return 8.0f * (float)Math.Log(damageRating, 8); }

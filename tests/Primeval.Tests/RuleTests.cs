@@ -134,6 +134,47 @@ namespace Primeval.Tests
         }
 
         [Fact]
+        public void A_guns_reload_follows_its_reload_gene_and_a_rockets_turn_its_agility_gene()
+        {
+            Assert.True(Shots(2) < Shots(101));
+            Assert.False(RocketHits(2));
+            Assert.True(RocketHits(101));
+        }
+
+        // The shots in ten seconds of a gun that fires one bullet a clip, of one shot.
+        static int Shots(int reloadspeed)
+        {
+            Lab.NewGame();
+            Atom atom = new Atom().Spawn(AtomType.GUN);
+            atom.values["spread"] = 20;
+            atom.values["clipsize"] = 2;
+            atom.values["fspeed"] = 50;
+            atom.values["reloadspeed"] = reloadspeed;
+            Bot owner = Lab.Product(atom);
+
+            for (int n = 0; n < 200; n++)
+                owner.weapons.Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.05)));
+            return Lab.Private<List<Projectile>>(typeof(Projectile), "projectiles").Count;
+        }
+
+        // A rocket fired down from below the subject, away from it: does it turn back before it leaves the map?
+        static bool RocketHits(int agility)
+        {
+            Lab.NewGame();
+            Atom atom = new Atom().Spawn(AtomType.ROCKET);
+            atom.values["maxspeed"] = 10;
+            atom.values["direction"] = 25;
+            atom.values["agility"] = agility;
+            Bot owner = Lab.Product(atom);
+            owner.position = Game1.player.position + new Vector2(0, 150);
+            int success = owner.GetSuccess;
+
+            owner.weapons.Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.05)));
+            Lab.Fly(() => Lab.Private<List<Projectile>>(typeof(Projectile), "projectiles").Count == 0);
+            return owner.GetSuccess > success;
+        }
+
+        [Fact]
         public void The_console_types_a_character_at_a_time_and_a_clear_drops_what_came_before()
         {
             Lab.NewGame();
