@@ -182,6 +182,7 @@ namespace Primeval.Tests
             MessageDisplay.PostMessage("Product destroyed.");
             Assert.False(Type(0.5));
             Assert.True(Type(1.5));
+            Assert.Equal("Product destroyed.".Length, Lab.Private<int>(typeof(MessageDisplay), "currentChar"));
 
             MessageDisplay.Clear();
             MessageDisplay.PostMessage("Thank you, subject.");

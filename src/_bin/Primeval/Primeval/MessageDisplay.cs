@@ -67,7 +67,7 @@ namespace Primeval
                         }
                         else
                         {
-                            currentChar--;
+                            currentChar = messages[currentLine].Length;
                         }
                     }
                 }
@@ -103,7 +103,7 @@ namespace Primeval
         {
             get
             {
-                return messages.Count == 0 || (currentLine == messages.Count-1 && currentChar == messages[currentLine].Length-1);
+                return messages.Count == 0 || (currentLine == messages.Count-1 && currentChar == messages[currentLine].Length);
             }
         }
 
