@@ -106,7 +106,7 @@ namespace Primeval
                 if (gps.ThumbSticks.Left != Vector2.Zero)
                 {
                     move = true;
-                    velocity += Vector2.Normalize(gps.ThumbSticks.Left) * acceleration * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                    velocity += Vector2.Normalize(gps.ThumbSticks.Left * new Vector2(1, -1)) * acceleration * (float)gameTime.ElapsedGameTime.TotalSeconds;
                 }
             }
             else
@@ -171,13 +171,14 @@ namespace Primeval
                     Vector2 aim;
                     if (gps.IsConnected)
                     {
-                        aim = gps.ThumbSticks.Right;
+                        aim = gps.ThumbSticks.Right * new Vector2(1, -1);
                     }
                     else
                     {
                         aim = Game1.TransformToData(new Vector2(ms.X, ms.Y)) - position;
                     }
-                    new Bullet(650, 3, aim);
+                    if (aim != Vector2.Zero)
+                        new Bullet(650, 3, aim);
                     fireCooldown = fireCooldownTotal;
                 }
             }
