@@ -141,7 +141,7 @@ namespace Primeval.Tests
             Assert.True(RocketHits(101));
         }
 
-        // The shots in ten seconds of a gun that fires one bullet a clip, of one shot.
+        // The bullets that a gun fires in ten seconds: one a shot, one shot a clip, then a reload.
         static int Shots(int reloadspeed)
         {
             Lab.NewGame();
