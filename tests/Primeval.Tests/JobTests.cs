@@ -111,7 +111,7 @@ namespace Primeval.Tests
             Assert.Equal(50, product.radius);
             Assert.False(string.IsNullOrWhiteSpace(genome.name));
 
-            List<Projectile> projectiles = Lab.Private<List<Projectile>>(typeof(Projectile), "projectiles");
+            List<Projectile> projectiles = Lab.Projectiles;
             Vector2 spawned = product.position;
             Lab.Tick();
             Assert.Equal(spawned, product.position);

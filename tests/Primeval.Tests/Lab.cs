@@ -119,6 +119,8 @@ namespace Primeval.Tests
 
         public static List<string> Console { get { return Private<List<string>>(typeof(MessageDisplay), "messages"); } }
 
+        public static List<Projectile> Projectiles { get { return Private<List<Projectile>>(typeof(Projectile), "projectiles"); } }
+
         public static void ClearExports()
         {
             foreach (string file in Directory.GetFiles("Exports"))

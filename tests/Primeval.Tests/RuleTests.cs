@@ -154,7 +154,7 @@ namespace Primeval.Tests
 
             for (int n = 0; n < 200; n++)
                 owner.weapons.Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.05)));
-            return Lab.Private<List<Projectile>>(typeof(Projectile), "projectiles").Count;
+            return Lab.Projectiles.Count;
         }
 
         // A rocket fired down from below the subject, away from it: does it turn back before it leaves the map?
@@ -170,7 +170,7 @@ namespace Primeval.Tests
             int success = owner.GetSuccess;
 
             owner.weapons.Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.05)));
-            Lab.Fly(() => Lab.Private<List<Projectile>>(typeof(Projectile), "projectiles").Count == 0);
+            Lab.Fly(() => Lab.Projectiles.Count == 0);
             return owner.GetSuccess > success;
         }
 
