@@ -42,7 +42,7 @@ namespace Primeval
         //This stuff is all relative to the owner's angle.
         public float Direction
         {
-            get { return (directionRating / 100f) * (float)MathHelper.TwoPi; }
+            get { return (directionRating / 100f) * MathHelper.TwoPi; }
         }
 
         public float Distance
@@ -55,12 +55,12 @@ namespace Primeval
             this.owner = owner;
             //All data is sotred in the armor plates, which means that getting the stats when a plate is destroyed is very easy. It also means that I was lazy, 
             //but we didn't know that yet.
-            sizeRating = (int)values["size"];
-            thicknessRating = (int)values["thickness"];
-            healthRating = (int)values["health"];
-            armorRating = (int)values["armor"];
-            directionRating = (int)values["direction"];
-            distanceRating = (int)values["distance"];
+            sizeRating = values["size"];
+            thicknessRating = values["thickness"];
+            healthRating = values["health"];
+            armorRating = values["armor"];
+            directionRating = values["direction"];
+            distanceRating = values["distance"];
 
             currentHealth = Health;
         }

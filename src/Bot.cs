@@ -97,7 +97,7 @@ namespace Primeval
         {
             get
             {
-                return (int)(100f / (float)(Math.Log(smallnessRating, 8)));
+                return (int)(100f / (float)Math.Log(smallnessRating, 8));
             }
         }
 
@@ -186,10 +186,10 @@ namespace Primeval
             {
                 switch (atom.type)
                 {
-                    case AtomType.SPEED: speedRating += (int)atom.values["value"]; break;
-                    case AtomType.HEALTH: healthRating += (int)atom.values["value"]; break;
-                    case AtomType.AGILITY: agilityRating += (int)atom.values["value"]; break;
-                    case AtomType.SMALLNESS: smallnessRating += (int)atom.values["value"]; break;
+                    case AtomType.SPEED: speedRating += atom.values["value"]; break;
+                    case AtomType.HEALTH: healthRating += atom.values["value"]; break;
+                    case AtomType.AGILITY: agilityRating += atom.values["value"]; break;
+                    case AtomType.SMALLNESS: smallnessRating += atom.values["value"]; break;
                     case AtomType.ARMOR: armor.Add(new ArmorPlate(this, atom.values)); break;
                     case AtomType.GUN: weapons.Add(new Gun(this, atom.values)); break;
                     case AtomType.LASER: weapons.Add(new Laser(this, atom.values)); break;
@@ -201,11 +201,11 @@ namespace Primeval
             {
                 switch (atom.type)
                 {
-                    case AtomType.COLOR: color = new Color(1- (int)atom.values["r"] / 100.0f, 1-(int)atom.values["g"] / 100.0f, 1-(int)atom.values["b"] / 100.0f, 1.0f); break;
-                    case AtomType.AGGRO: aggroRating = (int)atom.values["value"]; break;
-                    case AtomType.JINK: jinkRating = (int)atom.values["value"]; break;
-                    case AtomType.FREQ: freqRating = (int)atom.values["value"]; break;
-                    case AtomType.AMP: ampRating = (int)atom.values["value"]; break;
+                    case AtomType.COLOR: color = new Color(1 - atom.values["r"] / 100.0f, 1 - atom.values["g"] / 100.0f, 1 - atom.values["b"] / 100.0f, 1.0f); break;
+                    case AtomType.AGGRO: aggroRating = atom.values["value"]; break;
+                    case AtomType.JINK: jinkRating = atom.values["value"]; break;
+                    case AtomType.FREQ: freqRating = atom.values["value"]; break;
+                    case AtomType.AMP: ampRating = atom.values["value"]; break;
                 }
             }
 
@@ -528,7 +528,7 @@ namespace Primeval
                 if (GameState.CurrentState != State.SPAWN)
                     l = 0;
 
-                float d = (float)Math.Min(512, Vector2.Distance(position, Game1.fieldCenter));
+                float d = Math.Min(512, Vector2.Distance(position, Game1.fieldCenter));
                 float fade = (1 - d / 512 * (d / 512));
 
                 return new Color(Math.Min(fade, Math.Max(color.R / 255.0f, l)),

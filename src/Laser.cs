@@ -85,7 +85,7 @@ namespace Primeval {
                     Game1.player.Damage(DPS * (float)gameTime.ElapsedGameTime.TotalSeconds);
                     owner.DealtDamage(DPS * (float)gameTime.ElapsedGameTime.TotalSeconds);
                     Vector2 n = Vector2.Normalize(owner.position - Game1.player.position);
-                    if (Game1.random.Next(3)==0) new Particle(ParticleType.SPARK, Game1.player.position+n*40, (Vector2)n * (float)Game1.random.NextDouble()*300 + new Vector2((float)Game1.random.NextDouble()*60, (float)Game1.random.NextDouble()*60), Vector2.Zero, TimeSpan.FromMilliseconds(550), 0, color);
+                    if (Game1.random.Next(3)==0) new Particle(ParticleType.SPARK, Game1.player.position+n*40, n * (float)Game1.random.NextDouble()*300 + new Vector2((float)Game1.random.NextDouble()*60, (float)Game1.random.NextDouble()*60), Vector2.Zero, TimeSpan.FromMilliseconds(550), 0, color);
                 }
 
                 if (currentDuration <= TimeSpan.Zero) {

@@ -111,7 +111,7 @@ namespace Primeval
                         }
                         else if (mode == 2)
                         {
-                            num = ((int)mouseState.Y - (int)exportsTop.Y) / (int)exportsLH;
+                            num = (mouseState.Y - (int)exportsTop.Y) / (int)exportsLH;
                         }
                         if (num >= 0 && num < maxMenu)
                         {

@@ -188,7 +188,7 @@ namespace Primeval
         {
             if (Die)
                 return;
-            float d = (float)Math.Min(512, Vector2.Distance(position, Game1.fieldCenter));
+            float d = Math.Min(512, Vector2.Distance(position, Game1.fieldCenter));
             float fade = (1 - d / 512 * (d / 512));
             spriteBatch.Draw(image, Game1.TransformToDraw(position), null, new Color(fade, fade, fade, 1), 0, new Vector2(image.Width, image.Height) / 2, 0.5f, SpriteEffects.None, 1f);
             spriteBatch.Draw(Game1.pixel, new Rectangle(20, 700, (int)(health * 2), 15), Color.Red);

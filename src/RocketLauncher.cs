@@ -25,7 +25,7 @@ namespace Primeval
             get { return 8.0f * (float)Math.Log(damageRating, 8); }
         }
         public double RocketDirection {
-            get { return (((directionRating)) * Math.PI) / 50.0; }
+            get { return directionRating * Math.PI / 50.0; }
         }
         public int PollutionInterval {
             get { return (int)(pollutionRating/2.0f + 20); }
