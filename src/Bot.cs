@@ -549,7 +549,7 @@ namespace Primeval
                     w.Kill();
                 for (int i = 0; i < radius / 10; i++)
                 {
-                    new Particle(ParticleType.SMOKE + 2 + Game1.random.Next(3), position, new Vector2(Game1.random.Next(400) - 200, -Game1.random.Next(300) - 200), new Vector2(0, 250), TimeSpan.FromSeconds(1.5), (float)Game1.random.NextDouble() * 6, color, ParticleType.SMOKE, TimeSpan.FromMilliseconds(60), radius * 2 / 100f);
+                    new Particle(ParticleType.FRAG1 + Game1.random.Next(3), position, new Vector2(Game1.random.Next(400) - 200, -Game1.random.Next(300) - 200), new Vector2(0, 250), TimeSpan.FromSeconds(1.5), (float)Game1.random.NextDouble() * 6, color, ParticleType.SMOKE, TimeSpan.FromMilliseconds(60), radius * 2 / 100f);
                 }
                 for (int i = 0; i < 8; i++)
                 {

@@ -68,7 +68,7 @@ namespace Primeval
                             GenePool.SpawnBot();
                             MessageDisplay.Clear();
                             MessageDisplay.PostMessage("Generation " + MessageDisplay.PadNum(GenePool.generationCount, 4));
-                            MessageDisplay.PostMessage("Dispensing product " + GenePool.GenerationSize + "/7.");
+                            MessageDisplay.PostMessage("Dispensing product " + GenePool.GenerationSize + "/" + GenePool.generationSize + ".");
                             newState = false;
                         }
                         if (currentStateLength.TotalSeconds > 4 && MessageDisplay.Waiting)

@@ -81,7 +81,7 @@ namespace Primeval {
                     currentDuration -= gameTime.ElapsedGameTime;
                 }
                 float d = (owner.position - Game1.player.position - Vector2.Dot(owner.position - Game1.player.position, Firedir) * Firedir).Length();
-                if (d <= 25 + radius && Math.Sign(Firedir.Y) == Math.Sign(Game1.player.position.Y - owner.position.Y) && Math.Sign(Firedir.X) == Math.Sign(Game1.player.position.X - owner.position.X)) {
+                if (d <= Player.radius + radius && Math.Sign(Firedir.Y) == Math.Sign(Game1.player.position.Y - owner.position.Y) && Math.Sign(Firedir.X) == Math.Sign(Game1.player.position.X - owner.position.X)) {
                     Game1.player.Damage(DPS * (float)gameTime.ElapsedGameTime.TotalSeconds);
                     owner.DealtDamage(DPS * (float)gameTime.ElapsedGameTime.TotalSeconds);
                     Vector2 n = Vector2.Normalize(owner.position - Game1.player.position);

@@ -75,7 +75,7 @@ namespace Primeval
                 MessageDisplay.PostMessage(" to the next-of-kin.");
                 for (int i = 0; i < 2; i++)
                 {
-                    new Particle(ParticleType.SMOKE + 2 + Game1.random.Next(3), position, new Vector2(Game1.random.Next(400) - 200, -Game1.random.Next(300) - 200), new Vector2(0, 250), TimeSpan.FromSeconds(1.5), (float)Game1.random.NextDouble() * 6, Color.White, ParticleType.SMOKE, TimeSpan.FromMilliseconds(60), 0.5f);
+                    new Particle(ParticleType.FRAG1 + Game1.random.Next(3), position, new Vector2(Game1.random.Next(400) - 200, -Game1.random.Next(300) - 200), new Vector2(0, 250), TimeSpan.FromSeconds(1.5), (float)Game1.random.NextDouble() * 6, Color.White, ParticleType.SMOKE, TimeSpan.FromMilliseconds(60), 0.5f);
                 }
                 for (int i = 0; i < 8; i++)
                 {

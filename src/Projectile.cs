@@ -80,7 +80,7 @@ namespace Primeval {
                 passing = null;
             }
 
-            if (Vector2.Distance(position, Game1.player.position) < radius + 25) {
+            if (Vector2.Distance(position, Game1.player.position) < radius + Player.radius) {
                 if (!passingPlayer) {
                     Game1.player.Damage(damage);
                     Die(Vector2.Normalize(position - Game1.player.position));
