@@ -93,12 +93,12 @@ namespace Primeval
             string filename;
             if (System.IO.File.Exists("Exports/" + best.Genome.name + ".product"))
             {
-                int sintend = 0;
-                filename = "Exports/" + best.Genome.name + " " + MessageDisplay.PadNum(sintend, 4) + ".product";
+                int copyNumber = 0;
+                filename = "Exports/" + best.Genome.name + " " + MessageDisplay.PadNum(copyNumber, 4) + ".product";
                 while (System.IO.File.Exists(filename))
                 {
-                    sintend++;
-                    filename = "Exports/" + best.Genome.name + " " + MessageDisplay.PadNum(sintend, 4) + ".product";
+                    copyNumber++;
+                    filename = "Exports/" + best.Genome.name + " " + MessageDisplay.PadNum(copyNumber, 4) + ".product";
                 }
             }
             else

@@ -84,33 +84,33 @@ namespace Primeval
         //Returns a combination of this and another genome
         public Genome Cross(Genome other)
         {
-            Genome offsping = new Genome();
+            Genome offspring = new Genome();
 
             for (int i = 0; i < Math.Max(other.Length, Length); i++)
             {
                 if (Game1.random.Next(2) == 0)
                 {
                     if (i < other.Length)
-                        offsping.AddAtom(other.atoms[i]);
+                        offspring.AddAtom(other.atoms[i]);
                 }
                 else
                 {
                     if (i < Length)
-                        offsping.AddAtom(atoms[i]);
+                        offspring.AddAtom(atoms[i]);
                 }
             }
             for (int i = 0; i < mandatoryAtoms.Count; i++)
             {
                 if (Game1.random.Next(2) == 0)
-                    offsping.AddMandatoryAtom(other.mandatoryAtoms[i]);
+                    offspring.AddMandatoryAtom(other.mandatoryAtoms[i]);
                 else
-                    offsping.AddMandatoryAtom(mandatoryAtoms[i]);
+                    offspring.AddMandatoryAtom(mandatoryAtoms[i]);
             }
 
-            return offsping;
+            return offspring;
         }
 
-        //Parses a binary .gnm file
+        //Parses a binary .product file
         public static Genome Read(string file)
         {
             Genome r = new Genome();
@@ -133,7 +133,7 @@ namespace Primeval
             return r;
         }
 
-        //Exports to .gnm
+        //Exports to .product
         public void Write(string file)
         {
             BinaryWriter writer = new BinaryWriter(new FileStream(file, FileMode.Create));

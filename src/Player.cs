@@ -16,7 +16,7 @@ namespace Primeval
         Vector2 velocity;
 
         const float acceleration = 2000;
-        const float decceleration = 2000;
+        const float deceleration = 2000;
         const float maxspeed = 450;
 
         TimeSpan fireCooldown;
