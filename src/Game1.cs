@@ -59,9 +59,8 @@ namespace Primeval
             botSpawnPoint = TransformToData(new Vector2(512, 235));
             fieldCenter = TransformToData(new Vector2(512, 460));
             playerSpawnPoint = TransformToData(new Vector2(512, 500));
-            TransformToData(Vector2.Zero);
-            Vector2 vector = TransformToData(new Vector2(1024, 768));
-            map = new Rectangle(map.X, map.Y, (int)vector.X + map.X, (int)vector.Y + map.Y);
+            Vector2 bottomRight = TransformToData(new Vector2(1024, 768));
+            map = new Rectangle(map.X, map.Y, (int)bottomRight.X + map.X, (int)bottomRight.Y + map.Y);
 
             random = new Random();
             content = Content;

@@ -141,10 +141,7 @@ namespace Primeval
             writer.Write(atoms.Count);
 
             for (int i = 0; i < atoms.Count; i++)
-            {
-                Atom atom = atoms[i];
-                atom.Write(writer);
-            }
+                atoms[i].Write(writer);
 
             writer.Write(mandatoryAtoms.Count);
             for (int i = 0; i < mandatoryAtoms.Count; i++)

@@ -58,8 +58,8 @@ namespace Primeval
             currentReloadTime -= gameTime.ElapsedGameTime;
             if (currentCooldown <= TimeSpan.Zero && currentReloadTime <= TimeSpan.Zero) {
                 float d = (float)Math.Atan2(Game1.player.position.Y - owner.position.Y, Game1.player.position.X - owner.position.X);
-                int o = 0, r;
-                for (r = 0; r < SpreadCount; r++)
+                int o = 0;
+                for (int r = 0; r < SpreadCount; r++)
                 {
                     new Bullet(ProjectileVelocity, ProjectileDamage, Radius, new Vector2((float)Math.Cos(d + (o * SpreadDist)), (float)Math.Sin(d + (o * SpreadDist))), owner);
                     if (o == 0)
