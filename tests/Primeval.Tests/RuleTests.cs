@@ -127,10 +127,16 @@ namespace Primeval.Tests
             owner.position = Game1.player.position + offset;
             int success = owner.GetSuccess;
 
-            for (int n = 0; n < 10; n++)
-                owner.weapons.Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.05)));
+            Fire(owner, 10);
             owner.weapons.Single().Kill();
             return owner.GetSuccess > success;
+        }
+
+        // Runs the product's one weapon for the given number of 50 ms frames.
+        static void Fire(Bot owner, int frames)
+        {
+            for (int n = 0; n < frames; n++)
+                owner.weapons.Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.05)));
         }
 
         [Fact]
@@ -152,8 +158,7 @@ namespace Primeval.Tests
             atom.values["reloadspeed"] = reloadspeed;
             Bot owner = Lab.Product(atom);
 
-            for (int n = 0; n < 200; n++)
-                owner.weapons.Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.05)));
+            Fire(owner, 200);
             return Lab.Projectiles.Count;
         }
 
@@ -169,7 +174,7 @@ namespace Primeval.Tests
             owner.position = Game1.player.position + new Vector2(0, 150);
             int success = owner.GetSuccess;
 
-            owner.weapons.Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.05)));
+            Fire(owner, 1);
             Lab.Fly(() => Lab.Projectiles.Count == 0);
             return owner.GetSuccess > success;
         }
